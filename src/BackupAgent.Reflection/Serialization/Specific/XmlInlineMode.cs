@@ -1,0 +1,11 @@
+using System.Xml.Serialization;
+
+namespace BackupAgent.Reflection.Serialization.Specific
+{
+    public enum XmlInlineMode
+    {
+        Default,
+        Inline,
+        Element
+    }
+}
