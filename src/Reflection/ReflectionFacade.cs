@@ -1,5 +1,6 @@
 using System.Reflection;
 using System.Collections;
+using System.Collections.Generic;
 using System;
 using System.Windows.Forms;
 using BackupAgent.Reflection.Convertion;
@@ -180,18 +181,18 @@ namespace BackupAgent.Reflection
             return result;
         }
 
-        public static ArrayList GetPropertyNames(object obj)
+        public static List<string> GetPropertyNames(object obj)
         {
-            ArrayList names = new ArrayList();
+            List<string> names = new List<string>();
             foreach (PropertyInfo pi in QueryProperties(obj.GetType()))
                 names.Add(pi.Name);
 
             return names;
         }
 
-        public static ArrayList GetFieldNames(object obj)
+        public static List<string> GetFieldNames(object obj)
         {
-            ArrayList names = new ArrayList();
+            List<string> names = new List<string>();
             foreach (FieldInfo fi in QueryFields(obj.GetType()))
                 names.Add(fi.Name);
 

@@ -203,7 +203,7 @@ namespace BackupAgent.Reflection.Serialization
 				}
 				else if (strType.Equals("System.Double"))
 				{
-					s = ((Double)value).ToString(DateTimeFormatInfo.InvariantInfo);
+					s = ((Double)value).ToString(NumberFormatInfo.InvariantInfo);
 				}
 				else
 				{

@@ -9,7 +9,7 @@ namespace BackupAgent.Reflection.Serialization.Specific
 	{
 		public readonly XmlStorageMode StorageMode=XmlStorageMode.Text;
 
-		private XmlInlineMode inline = XmlInlineMode.NA;
+		private XmlInlineMode inline = XmlInlineMode.Default;
 
 		#region Properties
 
@@ -47,7 +47,7 @@ namespace BackupAgent.Reflection.Serialization.Specific
 		public static bool IsMemberInline(MemberInfo member)
 		{
 			XmlMemberStorageAttribute c = GetXmlMemberStorageAttribute(member);
-			XmlInlineMode m = (c == null) ? XmlInlineMode.NA : c.Inline;
+			XmlInlineMode m = (c == null) ? XmlInlineMode.Default : c.Inline;
 
 			switch (m)
 			{

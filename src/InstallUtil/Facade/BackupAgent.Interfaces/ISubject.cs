@@ -1,0 +1,6 @@
+namespace BackupAgent.Interfaces
+{
+	public interface ISubject
+	{
+	}
+}

@@ -1,0 +1,117 @@
+using System.Windows.Forms;
+using Xunit;
+
+// Windows Forms under Mono is not safe to drive from several threads at once
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
+namespace BackupAgent.Reflection.Tests
+{
+	public class Source
+	{
+		public string Count = "42";
+
+		[MemberReflectable(false)]
+		public string Kept = "source";
+	}
+
+	public class Target
+	{
+		public int Count = 5;
+
+		[MemberReflectable(false)]
+		public string Kept = "target";
+	}
+
+	public class Bound
+	{
+		public string Name;
+		public bool Enabled;
+		public int Count;
+		public int Level;
+		public string Colour;
+		public int Size;
+	}
+
+	public class ReflectorTests
+	{
+		[Fact]
+		public void BinToBinConvertsMembersAndLeavesUnreflectableOnesAlone()
+		{
+			Target target = new Target();
+			Reflector.BinToBin(new Source(), target);
+
+			Assert.Equal(42, target.Count);
+			Assert.Equal("target", target.Kept);
+		}
+
+		[Fact]
+		public void BinToBinKeepsTheTargetValueWhenTheValueDoesNotConvert()
+		{
+			Source source = new Source();
+			source.Count = "many";
+			Target target = new Target();
+			Reflector.BinToBin(source, target);
+
+			Assert.Equal(5, target.Count);
+		}
+
+		[Fact]
+		public void FormControlsAreFilledFromAndReadBackIntoAnObject()
+		{
+			using (Form form = new Form())
+			{
+				TextBox name = new TextBox();
+				name.Name = "Name";
+				CheckBox enabled = new CheckBox();
+				enabled.Name = "Enabled";
+				NumericUpDown count = new NumericUpDown();
+				count.Name = "Count";
+				count.Maximum = 100;
+				DomainUpDown level = new DomainUpDown();
+				level.Name = "Level";
+				level.Items.AddRange(new object[] { "low", "mid", "high" });
+				ComboBox colour = new ComboBox();
+				colour.Name = "Colour";
+				colour.Items.AddRange(new object[] { "red", "green", "blue" });
+				ListBox size = new ListBox();
+				size.Name = "Size";
+				size.Items.AddRange(new object[] { "S", "M", "L" });
+				Panel panel = new Panel();
+				panel.Controls.Add(colour);
+				form.Controls.AddRange(new Control[] { name, enabled, count, level, size, panel });
+
+				Bound bound = new Bound();
+				bound.Name = "Ann";
+				bound.Enabled = true;
+				bound.Count = 250;
+				bound.Level = 2;
+				bound.Colour = "green";
+				bound.Size = 1;
+				Reflector.BinToControl(bound, form);
+
+				Assert.Equal("Ann", name.Text);
+				Assert.True(enabled.Checked);
+				Assert.Equal(100, count.Value);
+				Assert.Equal("high", level.Text);
+				Assert.Equal(1, colour.SelectedIndex);
+				Assert.Equal("M", size.SelectedItem);
+
+				name.Text = "Bob";
+				enabled.Checked = false;
+				count.Value = 7;
+				level.SelectedIndex = 0;
+				colour.SelectedIndex = 2;
+				size.SelectedIndex = 0;
+				Bound read = new Bound();
+				Reflector.ControlToBin(form, read);
+
+				Assert.Equal("Bob", read.Name);
+				Assert.False(read.Enabled);
+				Assert.Equal(7, read.Count);
+				Assert.Equal(0, read.Level);
+				Assert.Equal("blue", read.Colour);
+				Assert.Equal(0, read.Size);
+			}
+		}
+	}
+}

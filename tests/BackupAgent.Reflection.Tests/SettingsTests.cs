@@ -1,0 +1,56 @@
+using System;
+using System.IO;
+using Xunit;
+
+using BackupAgent.Reflection.Serialization;
+using BackupAgent.Reflection.Serialization.Specific;
+using BackupAgent.Reflection.Settings;
+
+namespace BackupAgent.Reflection.Tests
+{
+	[ClassStorage(ReflectingMembers.Default, Placement = StoragePlacement.XmlFile)]
+	[XmlClassStorage("settings-tests.xml", "Settings")]
+	public class FileSettings : BaseSettings
+	{
+		public string Server;
+		public int Port;
+
+		public FileSettings() : base("FileSettings")
+		{
+		}
+
+		public void DoSave()
+		{
+			this.Save();
+		}
+
+		public void DoLoad()
+		{
+			this.Load();
+		}
+	}
+
+	public class SettingsTests
+	{
+		[Fact]
+		public void XmlFileSettingsSaveAndLoad()
+		{
+			FileSettings saved = new FileSettings();
+			saved.Server = "backup.local";
+			saved.Port = 8080;
+			try
+			{
+				saved.DoSave();
+
+				FileSettings loaded = new FileSettings();
+				loaded.DoLoad();
+				Assert.Equal("backup.local", loaded.Server);
+				Assert.Equal(8080, loaded.Port);
+			}
+			finally
+			{
+				File.Delete("settings-tests.xml");
+			}
+		}
+	}
+}
