@@ -1,5 +1,6 @@
 using System;
 using System.IO;
+using Microsoft.Win32;
 using Xunit;
 
 using BackupAgent.Reflection.Serialization;
@@ -30,8 +31,31 @@ namespace BackupAgent.Reflection.Tests
 		}
 	}
 
+	[RegistryStorage("Settings", SettingsTests.TestRoot, RootRegistryKey.CurrentUser)]
+	public class RegistrySettings : BaseSettings
+	{
+		public string Server;
+		public Shade Shade;
+
+		public RegistrySettings() : base("RegistrySettings")
+		{
+		}
+
+		public void DoSave()
+		{
+			this.Save();
+		}
+
+		public void DoLoad()
+		{
+			this.Load();
+		}
+	}
+
 	public class SettingsTests
 	{
+		public const string TestRoot = @"Software\BackupAgentReflectionSettingsTests";
+
 		[Fact]
 		public void XmlFileSettingsSaveAndLoad()
 		{
@@ -50,6 +74,27 @@ namespace BackupAgent.Reflection.Tests
 			finally
 			{
 				File.Delete("settings-tests.xml");
+			}
+		}
+
+		[Fact]
+		public void RegistrySettingsAreTheDefaultPlacement()
+		{
+			RegistrySettings saved = new RegistrySettings();
+			saved.Server = "backup.local";
+			saved.Shade = Shade.Dark;
+			try
+			{
+				saved.DoSave();
+
+				RegistrySettings loaded = new RegistrySettings();
+				loaded.DoLoad();
+				Assert.Equal("backup.local", loaded.Server);
+				Assert.Equal(Shade.Dark, loaded.Shade);
+			}
+			finally
+			{
+				Registry.CurrentUser.DeleteSubKeyTree(TestRoot, false);
 			}
 		}
 	}

@@ -72,7 +72,7 @@ namespace BackupAgent.Reflection.Serialization.Specific
 			if (key == null)
 				return false;
 
-			key.DeleteSubKeyTree(subPath);
+			key.DeleteSubKeyTree(subPath, false);
 
 			return key.OpenSubKey(subPath, false) == null;
 		}
