@@ -59,6 +59,12 @@ namespace BackupAgent.Reflection.Tests
 		public string Password;
 	}
 
+	[XmlClassStorage("one.xml")]
+	public class One
+	{
+		public string A = "x";
+	}
+
 	public class XmlSerializerTests : IDisposable
 	{
 		private readonly string folder = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString("N"));
@@ -169,6 +175,28 @@ namespace BackupAgent.Reflection.Tests
 			finally
 			{
 				Thread.CurrentThread.CurrentCulture = culture;
+			}
+		}
+
+		[Fact]
+		public void ClassWithOnlyAFileNameIsStoredUnderItsClassName()
+		{
+			try
+			{
+				XmlSerializer.WriteObject(new One());
+
+				XmlDocument document = new XmlDocument();
+				document.Load("one.xml");
+				Assert.Equal("One", document.DocumentElement.Name);
+
+				One read = new One();
+				read.A = null;
+				XmlSerializer.ReadObject(read);
+				Assert.Equal("x", read.A);
+			}
+			finally
+			{
+				File.Delete("one.xml");
 			}
 		}
 	}

@@ -62,7 +62,7 @@ namespace BackupAgent.Reflection.Serialization.Specific
 		public static string GetObjectStorageRootPath(object obj)
 		{
 			XmlClassStorageAttribute c=GetObjectStorageAttribute(obj);
-			return (c == null) ? obj.GetType().Name : c.RootPath;
+			return (c == null || String.IsNullOrEmpty(c.RootPath)) ? obj.GetType().Name : c.RootPath;
 		}
 
 		public static bool IsObjectStoragePathRelative(object obj)
