@@ -13,6 +13,23 @@ namespace BackupAgent.Reflection.Configuration
 		
 		public ConvertionConfiguration(XmlNode configurationNode)
 		{
+			foreach (XmlNode node in configurationNode.ChildNodes)
+			{
+				XmlElement element = node as XmlElement;
+				if (element == null)
+					continue;
+
+				if (element.Name == "convertion")
+				{
+					ConvertionHash ch = new ConvertionHash(Type.GetType(element.GetAttribute("source")), Type.GetType(element.GetAttribute("target")), Type.GetType(element.GetAttribute("converter")));
+					convertions[ch.GetHashCode()] = ch;
+				}
+				else if (element.Name == "population")
+				{
+					PopulationHash ph = new PopulationHash(Type.GetType(element.GetAttribute("control")), Type.GetType(element.GetAttribute("instance")), Type.GetType(element.GetAttribute("populator")));
+					populations[ph.GetHashCode()] = ph;
+				}
+			}
 		}
 
 		internal static IConverter Converter(Type source, Type target)
