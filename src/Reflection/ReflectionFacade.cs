@@ -65,7 +65,7 @@ namespace BackupAgent.Reflection
 			if (member != null)
 			{
 				MemberReflectableAttribute attribute = ReflectionFacade.GetMemberReflectableAttribute(member);
-				if (attribute != null)
+				if (attribute != null && attribute.ConverterType != null)
 					result = Activator.CreateInstance(attribute.ConverterType) as IConverter;
 			}
 
@@ -78,7 +78,7 @@ namespace BackupAgent.Reflection
 			if (member != null)
 			{
 				MemberReflectableAttribute attribute = ReflectionFacade.GetMemberReflectableAttribute(member);
-				if (attribute != null)
+				if (attribute != null && attribute.PopulatorType != null)
 					result = Activator.CreateInstance(attribute.PopulatorType) as IPopulator;
 			}
 

@@ -1,5 +1,8 @@
+using System;
 using System.Windows.Forms;
 using Xunit;
+
+using BackupAgent.Reflection.Convertion;
 
 // Windows Forms under Mono is not safe to drive from several threads at once
 [assembly: CollectionBehavior(DisableTestParallelization = true)]
@@ -32,8 +35,61 @@ namespace BackupAgent.Reflection.Tests
 		public int Size;
 	}
 
+	public class Upper : IConverter
+	{
+		public object Convert(object value, Type target, object @default)
+		{
+			return value.ToString().ToUpper();
+		}
+	}
+
+	public class Bracket : IPopulator
+	{
+		public void Populate(Control control, object value)
+		{
+			control.Text = "[" + value + "]";
+		}
+
+		public object Retreave(Control control, Type type)
+		{
+			return control.Text.Trim('[', ']');
+		}
+	}
+
+	public class OneSided
+	{
+		[MemberReflectable(true, ConverterType = typeof(Upper))]
+		public string Name = "ann";
+
+		[MemberReflectable(true, PopulatorType = typeof(Bracket))]
+		public string Code = "c1";
+	}
+
 	public class ReflectorTests
 	{
+		[Fact]
+		public void MembersWithOnlyAConverterOrOnlyAPopulatorUseTheirOwn()
+		{
+			OneSided target = new OneSided();
+			target.Name = null;
+			target.Code = null;
+			Reflector.BinToBin(new OneSided(), target);
+			Assert.Equal("ANN", target.Name);
+			Assert.Equal("c1", target.Code);
+
+			using (Form form = new Form())
+			{
+				TextBox name = new TextBox();
+				name.Name = "Name";
+				TextBox code = new TextBox();
+				code.Name = "Code";
+				form.Controls.AddRange(new Control[] { name, code });
+				Reflector.BinToControl(new OneSided(), form);
+				Assert.Equal("ann", name.Text);
+				Assert.Equal("[c1]", code.Text);
+			}
+		}
+
 		[Fact]
 		public void BinToBinConvertsMembersAndLeavesUnreflectableOnesAlone()
 		{

@@ -65,6 +65,33 @@ namespace BackupAgent.Reflection.Tests
 		public string A = "x";
 	}
 
+	[ClassStorage(ReflectingMembers.Properties | ReflectingMembers.Public)]
+	public class Endpoint
+	{
+		private string host;
+
+		public string Host
+		{
+			get { return host; }
+			set { host = value; }
+		}
+	}
+
+	[XmlClassStorage("agent.xml", "Settings/Outer")]
+	public class Outer
+	{
+		public string Name;
+
+		[MemberStorage(CanCreate = true)]
+		public Endpoint Endpoint;
+	}
+
+	[XmlClassStorage("agent.xml", "Settings/Schedule")]
+	public class Schedule
+	{
+		public int Hour;
+	}
+
 	public class XmlSerializerTests : IDisposable
 	{
 		private readonly string folder = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString("N"));
@@ -198,6 +225,43 @@ namespace BackupAgent.Reflection.Tests
 			{
 				File.Delete("one.xml");
 			}
+		}
+
+		[Fact]
+		public void NestedObjectIsReadWithItsOwnClassFlags()
+		{
+			Outer outer = new Outer();
+			outer.Endpoint = new Endpoint();
+			outer.Endpoint.Host = "h1";
+			XmlDocument document = new XmlDocument();
+			XmlSerializer.WriteObject(outer, document);
+
+			Outer read = new Outer();
+			XmlSerializer.ReadObject(read, document);
+			Assert.Equal("h1", read.Endpoint.Host);
+		}
+
+		[Fact]
+		public void ObjectsSharingAFileKeepEachOther()
+		{
+			string file = Path.Combine(this.folder, "agent.xml");
+			Schedule schedule = new Schedule();
+			schedule.Hour = 3;
+			XmlSerializer.WriteObject(schedule, file);
+			Outer outer = new Outer();
+			outer.Name = "n";
+			outer.Endpoint = new Endpoint();
+			XmlSerializer.WriteObject(outer, file);
+			outer.Endpoint = null;
+			XmlSerializer.WriteObject(outer, file);
+
+			Schedule readSchedule = new Schedule();
+			XmlSerializer.ReadObject(readSchedule, file);
+			Outer readOuter = new Outer();
+			XmlSerializer.ReadObject(readOuter, file);
+			Assert.Equal(3, readSchedule.Hour);
+			Assert.Equal("n", readOuter.Name);
+			Assert.Null(readOuter.Endpoint);
 		}
 	}
 }

@@ -606,6 +606,8 @@ namespace BackupAgent.Reflection.Serialization
 			ReflectingMembers storedFlags = this.ReflectionFlags;
 			try
 			{
+				ReflectionFlags = ClassStorageAttribute.GetObjectStorageReflectionFlags(instance);
+
 				if ((this.ReflectionFlags & ReflectingMembers.Fields) > 0)
 				{
 					this.ReadObjectFields(instance, instance.GetType().GetFields(this.BindingFlags), root);

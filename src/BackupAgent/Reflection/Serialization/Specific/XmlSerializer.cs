@@ -101,6 +101,11 @@ namespace BackupAgent.Reflection.Serialization.Specific
 					using (FileStream fs = new FileStream(fileName, FileMode.OpenOrCreate, FileAccess.ReadWrite))
 					{
 						XmlDocument document = new XmlDocument();
+						if (fs.Length > 0)
+						{
+							document.Load(fs);
+						}
+
 						XmlElement element = WriteObject(obj, document);
 						if (element != null)
 						{
