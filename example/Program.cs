@@ -43,8 +43,9 @@ namespace BackupAgent.Reflection.Example
 			ExampleSettings read = new ExampleSettings();
 			read.Restore();
 
-			Console.WriteLine(Path.GetFullPath("example-settings.xml"));
-			Console.WriteLine(File.ReadAllText("example-settings.xml"));
+			string file = XmlClassStorageAttribute.GetObjectStorageFileName(read);
+			Console.WriteLine(file);
+			Console.WriteLine(File.ReadAllText(file));
 			Console.WriteLine("Server = " + read.Server);
 			Console.WriteLine("Port = " + read.Port);
 		}

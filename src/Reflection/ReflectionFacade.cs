@@ -116,7 +116,7 @@ namespace BackupAgent.Reflection
         {
             bool result = false;
             PropertyInfo propertyInfo = GetPropertyInfo(obj, propertyName);
-            result = propertyInfo != null && ((flags & ReflectingMembers.Properties) > 0) && CanReflectMember(propertyInfo);
+            result = propertyInfo != null && propertyInfo.GetIndexParameters().Length == 0 && ((flags & ReflectingMembers.Properties) > 0) && CanReflectMember(propertyInfo);
 			if (result)
 			{
                 MethodInfo[] accessors = propertyInfo.GetAccessors(true);

@@ -16,6 +16,14 @@ namespace BackupAgent.Reflection.Tests
 		}
 	}
 
+	public class PriceParser : IConverter
+	{
+		public object Convert(object value, Type target, object @default)
+		{
+			return decimal.Parse(value.ToString().Substring(4), System.Globalization.CultureInfo.InvariantCulture);
+		}
+	}
+
 	public class PricePopulator : IPopulator
 	{
 		public void Populate(Control control, object value)
@@ -47,13 +55,20 @@ namespace BackupAgent.Reflection.Tests
 			XmlDocument document = new XmlDocument();
 			document.LoadXml(string.Format(
 				"<convertions><convertion source='System.Decimal' target='System.String' converter='{0}'/>" +
+				"<convertion source='System.String' target='System.Decimal' converter='{3}'/>" +
 				"<population control='{1}' instance='System.Decimal' populator='{2}'/></convertions>",
-				typeof(PriceConverter).AssemblyQualifiedName, typeof(TextBox).AssemblyQualifiedName, typeof(PricePopulator).AssemblyQualifiedName));
+				typeof(PriceConverter).AssemblyQualifiedName, typeof(TextBox).AssemblyQualifiedName, typeof(PricePopulator).AssemblyQualifiedName,
+				typeof(PriceParser).AssemblyQualifiedName));
 			new ConvertionConfiguration(document.DocumentElement);
 
 			PriceText text = new PriceText();
 			Reflector.BinToBin(new PriceSource(), text);
 			Assert.Equal("EUR 2.5", text.Price);
+
+			PriceSource back = new PriceSource();
+			text.Price = "EUR 7.25";
+			Reflector.BinToBin(text, back);
+			Assert.Equal(7.25m, back.Price);
 
 			using (Form form = new Form())
 			{

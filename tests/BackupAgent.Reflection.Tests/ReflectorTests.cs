@@ -1,4 +1,6 @@
 using System;
+using System.Globalization;
+using System.Threading;
 using System.Windows.Forms;
 using Xunit;
 
@@ -12,6 +14,7 @@ namespace BackupAgent.Reflection.Tests
 	public class Source
 	{
 		public string Count = "42";
+		public string Shade = "Dark";
 
 		[MemberReflectable(false)]
 		public string Kept = "source";
@@ -20,9 +23,23 @@ namespace BackupAgent.Reflection.Tests
 	public class Target
 	{
 		public int Count = 5;
+		public Shade Shade;
 
 		[MemberReflectable(false)]
 		public string Kept = "target";
+	}
+
+	public class Indexed
+	{
+		private int[] values = new int[2];
+
+		public string Name { get; set; }
+
+		public int this[int index]
+		{
+			get { return this.values[index]; }
+			set { this.values[index] = value; }
+		}
 	}
 
 	public class Bound
@@ -33,6 +50,7 @@ namespace BackupAgent.Reflection.Tests
 		public int Level;
 		public string Colour;
 		public int Size;
+		public double Ratio;
 	}
 
 	public class Upper : IConverter
@@ -98,6 +116,12 @@ namespace BackupAgent.Reflection.Tests
 
 			Assert.Equal(42, target.Count);
 			Assert.Equal("target", target.Kept);
+
+			Indexed indexed = new Indexed();
+			indexed.Name = "ann";
+			Indexed copy = new Indexed();
+			Reflector.BinToBin(indexed, copy, ReflectingMembers.Properties | ReflectingMembers.Public);
+			Assert.Equal("ann", copy.Name);
 		}
 
 		[Fact]
@@ -105,9 +129,15 @@ namespace BackupAgent.Reflection.Tests
 		{
 			Source source = new Source();
 			source.Count = "many";
+			source.Shade = "Purple";
 			Target target = new Target();
 			Reflector.BinToBin(source, target);
 
+			Assert.Equal(5, target.Count);
+			Assert.Equal(Shade.Light, target.Shade);
+
+			source.Count = "99999999999";
+			Reflector.BinToBin(source, target);
 			Assert.Equal(5, target.Count);
 		}
 
@@ -167,6 +197,37 @@ namespace BackupAgent.Reflection.Tests
 				Assert.Equal(0, read.Level);
 				Assert.Equal("blue", read.Colour);
 				Assert.Equal(0, read.Size);
+
+				enabled.Checked = true;
+				PopulationManager.Populate(enabled, null);
+				Assert.False(enabled.Checked);
+			}
+		}
+
+		[Fact]
+		public void TextBoxNumbersReadBackInACultureWithADecimalComma()
+		{
+			CultureInfo culture = Thread.CurrentThread.CurrentCulture;
+			Thread.CurrentThread.CurrentCulture = new CultureInfo("de-DE");
+			try
+			{
+				using (Form form = new Form())
+				{
+					TextBox ratio = new TextBox();
+					ratio.Name = "Ratio";
+					form.Controls.Add(ratio);
+					Bound bound = new Bound();
+					bound.Ratio = 2.5;
+					Reflector.BinToControl(bound, form);
+
+					Bound read = new Bound();
+					Reflector.ControlToBin(form, read);
+					Assert.Equal(2.5, read.Ratio);
+				}
+			}
+			finally
+			{
+				Thread.CurrentThread.CurrentCulture = culture;
 			}
 		}
 	}

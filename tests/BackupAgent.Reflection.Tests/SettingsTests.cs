@@ -62,9 +62,11 @@ namespace BackupAgent.Reflection.Tests
 			FileSettings saved = new FileSettings();
 			saved.Server = "backup.local";
 			saved.Port = 8080;
+			string file = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData), "settings-tests.xml");
 			try
 			{
 				saved.DoSave();
+				Assert.True(File.Exists(file));
 
 				FileSettings loaded = new FileSettings();
 				loaded.DoLoad();
@@ -73,7 +75,7 @@ namespace BackupAgent.Reflection.Tests
 			}
 			finally
 			{
-				File.Delete("settings-tests.xml");
+				File.Delete(file);
 			}
 		}
 

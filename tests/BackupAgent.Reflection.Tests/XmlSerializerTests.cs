@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Collections.ObjectModel;
 using System.Globalization;
 using System.IO;
 using System.Threading;
@@ -57,6 +58,8 @@ namespace BackupAgent.Reflection.Tests
 
 		[MemberStorage(SecurityKey = "key")]
 		public string Password;
+
+		public ReadOnlyCollection<string> Fixed = new ReadOnlyCollection<string>(new string[] { "f" });
 	}
 
 	[XmlClassStorage("one.xml")]
@@ -75,6 +78,14 @@ namespace BackupAgent.Reflection.Tests
 			get { return host; }
 			set { host = value; }
 		}
+	}
+
+	[ClassStorage(ReflectingMembers.Properties | ReflectingMembers.Public)]
+	public class Measure
+	{
+		public double Ratio { get; set; }
+		public DateTime When { get; set; }
+		public double[] Ratios { get; set; }
 	}
 
 	[XmlClassStorage("agent.xml", "Settings/Outer")]
@@ -198,6 +209,18 @@ namespace BackupAgent.Reflection.Tests
 				Everything read = new Everything();
 				XmlSerializer.ReadObject(read, document);
 				Assert.Equal(2.25, read.Ratio);
+
+				Measure measure = new Measure();
+				measure.Ratio = 2.25;
+				measure.When = new DateTime(2026, 12, 10, 19, 4, 42);
+				measure.Ratios = new double[] { 1.5 };
+				document = new XmlDocument();
+				XmlSerializer.WriteObject(measure, document);
+				Measure readMeasure = new Measure();
+				XmlSerializer.ReadObject(readMeasure, document);
+				Assert.Equal(2.25, readMeasure.Ratio);
+				Assert.Equal(measure.When, readMeasure.When);
+				Assert.Equal(new double[] { 1.5 }, readMeasure.Ratios);
 			}
 			finally
 			{
@@ -208,12 +231,13 @@ namespace BackupAgent.Reflection.Tests
 		[Fact]
 		public void ClassWithOnlyAFileNameIsStoredUnderItsClassName()
 		{
+			string file = XmlClassStorageAttribute.GetObjectStorageFileName(new One());
 			try
 			{
 				XmlSerializer.WriteObject(new One());
 
 				XmlDocument document = new XmlDocument();
-				document.Load("one.xml");
+				document.Load(file);
 				Assert.Equal("One", document.DocumentElement.Name);
 
 				One read = new One();
@@ -223,7 +247,7 @@ namespace BackupAgent.Reflection.Tests
 			}
 			finally
 			{
-				File.Delete("one.xml");
+				File.Delete(file);
 			}
 		}
 

@@ -76,7 +76,7 @@ namespace BackupAgent.Reflection.Configuration
 
 		internal static int GetHashCode(Type source, Type target)
 		{
-			return source.GetHashCode() ^ target.GetHashCode();
+			return (source.GetHashCode() * 31) ^ target.GetHashCode();
 		}
 	}
 }

@@ -78,11 +78,11 @@ namespace BackupAgent.Reflection.Configuration
 		{
 			if (instance != null)
 			{
-				string key = control.Name + "$$$" + instance.Name;
+				string key = control.FullName + "$$$" + instance.FullName;
 				return key.GetHashCode();
 			}
 			else
-				return control.Name.GetHashCode();
+				return control.FullName.GetHashCode();
 		}
     }
 }

@@ -19,7 +19,7 @@ namespace BackupAgent.Reflection.Convertion
                 {
                     valueResult = System.Enum.Parse(target, value.ToString(), true);
                 }
-                catch (System.FormatException)
+                catch (System.Exception)
                 {
                     valueResult = @default;
                 }
@@ -75,7 +75,7 @@ namespace BackupAgent.Reflection.Convertion
                 {
                     valueResult = (value as System.IConvertible).ToType(target, System.Globalization.CultureInfo.CurrentCulture);
                 }
-                catch (System.FormatException)
+                catch (System.Exception)
                 {
                     valueResult = @default;
                 }

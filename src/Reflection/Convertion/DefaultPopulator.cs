@@ -27,7 +27,7 @@ namespace BackupAgent.Reflection.Convertion
             object value = null;
 			
             if (type != null)
-                value = (control.Text as System.IConvertible).ToType(type, System.Globalization.CultureInfo.InvariantCulture);
+                value = (control.Text as System.IConvertible).ToType(type, System.Globalization.CultureInfo.CurrentCulture);
 
             return value;
         }

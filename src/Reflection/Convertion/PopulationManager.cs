@@ -13,7 +13,7 @@ namespace BackupAgent.Reflection.Convertion
 		{
 			IPopulator result = null;
 			
-			if ((controlType != null) && (valueType != null))
+			if (controlType != null)
 			{
 				result = Configuration.ConvertionConfiguration.Populator(controlType, valueType);
 				if (result == null)

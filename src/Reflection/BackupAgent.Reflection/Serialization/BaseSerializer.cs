@@ -306,6 +306,14 @@ namespace BackupAgent.Reflection.Serialization
 				NumberFormatInfo numbFormat = new CultureInfo("en-US").NumberFormat;
 				s = singleValue.ToString(numbFormat);
 			}
+			else if (value != null && value.GetType().ToString() == "System.DateTime")
+			{
+				s = ((DateTime)value).ToString("G", DateTimeFormatInfo.InvariantInfo);
+			}
+			else if (value != null && value.GetType().ToString() == "System.Double")
+			{
+				s = ((Double)value).ToString(NumberFormatInfo.InvariantInfo);
+			}
 			else
 			{
 				s = value != null ? value.ToString() : string.Empty;

@@ -79,7 +79,7 @@ namespace BackupAgent.Reflection.Serialization
 			bool result = type.GetInterface(typeof(IList).FullName) != null;
 			if (result)
 			{
-				object instance = Activator.CreateInstance(type);
+				object instance = (type.IsAbstract || type.GetConstructor(Type.EmptyTypes) == null) ? null : Activator.CreateInstance(type);
 				IList instanceList = instance as IList;
 				result = instanceList != null && !instanceList.IsFixedSize && !instanceList.IsReadOnly;
 			}

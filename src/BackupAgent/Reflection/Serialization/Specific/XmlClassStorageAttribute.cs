@@ -8,7 +8,7 @@ namespace BackupAgent.Reflection.Serialization.Specific
 	public class XmlClassStorageAttribute : Attribute
 	{
 		private bool relativePerProject;
-		private string fileFolderPath = "";
+		private string fileFolderPath = SystemRef.Win32.GetClientApplicationData();
 
 		public readonly string FileName;
 		public readonly string RootPath;

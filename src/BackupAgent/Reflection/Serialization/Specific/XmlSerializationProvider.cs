@@ -94,10 +94,10 @@ namespace BackupAgent.Reflection.Serialization.Specific
 			subPath = subPath.Replace('\\', '/');
 
 			XmlNodeList nodes = key.SelectNodes(subPath);
-			foreach (XmlNode node in nodes)
+			for (int i = nodes.Count - 1; i >= 0; i--)
 			{
 				// Removing node
-				node.ParentNode.RemoveChild(node);
+				nodes[i].ParentNode.RemoveChild(nodes[i]);
 			}
 
 			return true;

@@ -116,6 +116,8 @@ namespace BackupAgent.Reflection.Serialization.Collections
 				if (SerializationStrategies.IsInlineType(elementType))
 				{
 					string sValue = item != null ? item.ToString() : string.Empty;
+					if (item is double || item is float || item is DateTime)
+						sValue = System.Convert.ToString(item, System.Globalization.CultureInfo.InvariantCulture);
 					this.ParentSerializer.DoWriteInlineValue(member, sValue, key);
 				}
 				else
