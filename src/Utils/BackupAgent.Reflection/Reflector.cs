@@ -17,7 +17,7 @@ namespace BackupAgent.Reflection
 		/// <param name="target">The destination object</param>
 		public static void BinToBin(object source, object target)
 		{
-			BinToBin(source, target, ReflectingMembers.Fields | ReflectingMembers.Public | ReflectingMembers.NonPublic);
+			BinToBin(source, target, ReflectingMembers.Default);
 		}
 
 		/// <summary>
@@ -74,7 +74,7 @@ namespace BackupAgent.Reflection
 		/// <param name="control">The destination control</param>
 		public static void BinToControl(object source, Control control)
 		{
-			BinToControl(source, control, ReflectingMembers.Fields | ReflectingMembers.Public | ReflectingMembers.NonPublic);
+			BinToControl(source, control, ReflectingMembers.Default);
 		}
 
 		/// <summary>
@@ -128,7 +128,7 @@ namespace BackupAgent.Reflection
 		/// <param name="target">The destination binary object</param>
 		public static void ControlToBin(Control control, object target)
 		{
-			ControlToBin(control, target, ReflectingMembers.Fields | ReflectingMembers.Public | ReflectingMembers.NonPublic);
+			ControlToBin(control, target, ReflectingMembers.Default);
 		}
 
 		/// <summary>

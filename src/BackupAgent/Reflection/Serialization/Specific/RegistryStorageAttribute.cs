@@ -14,9 +14,9 @@ namespace BackupAgent.Reflection.Serialization.Specific
 		public const string DefaultRootPath = @"Software\BackupAgent";
 
 		public readonly string ProjectPath;
-		public readonly string RootPath = @"Software\BackupAgent";
+		public readonly string RootPath = DefaultRootPath;
 
-		private readonly RootRegistryKey rootKey = RootRegistryKey.LocalMachine;
+		private readonly RootRegistryKey rootKey = DefaultRootKey;
 		public string StoragePath
 		{
 			get { return RootPath + @"\" + ProjectPath; }
