@@ -26,7 +26,7 @@ namespace BackupAgent.Reflection.Configuration
 			}
 		}
 
-		public Type Object
+		public Type Instance
 		{
 			get
 			{
@@ -61,7 +61,7 @@ namespace BackupAgent.Reflection.Configuration
 			{
 				PopulationHash other = obj as PopulationHash;
 
-				result = (this.Object.Equals(other.Object) && this.Control.Equals(other.Control));
+				result = (this.Instance.Equals(other.Instance) && this.Control.Equals(other.Control));
 			}
 			else
 				result = base.Equals(obj);
