@@ -49,9 +49,7 @@ namespace BackupAgent.Reflection
 
         public static BindingFlags GetObjectReflectionBindings(object instance)
         {
-            BindingFlags bindingFlags = ReflectionUtils.GetBindings(GetObjectReflectionFlags(instance));
-
-            return bindingFlags;
+            return ReflectionUtils.GetBindings(GetObjectReflectionFlags(instance));
         }
     }
 }

@@ -28,15 +28,13 @@ namespace BackupAgent.Reflection.Convertion
             {
                 try
                 {
-                    System.IFormatProvider formatProvider = System.Globalization.CultureInfo.InvariantCulture;
-                    valueResult = System.DateTime.Parse(value.ToString(), formatProvider);
+                    valueResult = System.DateTime.Parse(value.ToString(), System.Globalization.CultureInfo.InvariantCulture);
                 }
                 catch (System.Exception)
                 {
                     try
                     {
-                        System.IFormatProvider formatProvider = new System.Globalization.CultureInfo("nl-NL");
-                        valueResult = System.DateTime.Parse(value.ToString(), formatProvider);
+                        valueResult = System.DateTime.Parse(value.ToString(), new System.Globalization.CultureInfo("nl-NL"));
                     }
                     catch (System.Exception)
                     {
@@ -48,8 +46,7 @@ namespace BackupAgent.Reflection.Convertion
             {
                 try
                 {
-                    System.IFormatProvider formatProvider = System.Globalization.CultureInfo.InvariantCulture;
-                    valueResult = float.Parse(value.ToString(), formatProvider);
+                    valueResult = float.Parse(value.ToString(), System.Globalization.CultureInfo.InvariantCulture);
                 }
                 catch (System.Exception)
                 {
@@ -60,8 +57,7 @@ namespace BackupAgent.Reflection.Convertion
             {
                 try
                 {
-                    System.IFormatProvider formatProvider = System.Globalization.CultureInfo.InvariantCulture;
-                    valueResult = double.Parse(value.ToString(), formatProvider);
+                    valueResult = double.Parse(value.ToString(), System.Globalization.CultureInfo.InvariantCulture);
                 }
                 catch (System.Exception)
                 {

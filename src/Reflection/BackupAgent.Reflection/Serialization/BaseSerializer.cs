@@ -197,9 +197,7 @@ namespace BackupAgent.Reflection.Serialization
 				}
 				else if (strType.Equals("System.Single"))
 				{
-					float singleValue = (float)value;
-					NumberFormatInfo numbFormat = new CultureInfo("en-US").NumberFormat;
-					s = singleValue.ToString(numbFormat);
+					s = ((float)value).ToString(new CultureInfo("en-US").NumberFormat);
 				}
 				else if (strType.Equals("System.Double"))
 				{
@@ -302,9 +300,7 @@ namespace BackupAgent.Reflection.Serialization
 			string s;
 			if (value != null && value.GetType().ToString() == "System.Single")
 			{
-				float singleValue = (float)value;
-				NumberFormatInfo numbFormat = new CultureInfo("en-US").NumberFormat;
-				s = singleValue.ToString(numbFormat);
+				s = ((float)value).ToString(new CultureInfo("en-US").NumberFormat);
 			}
 			else if (value != null && value.GetType().ToString() == "System.DateTime")
 			{
