@@ -9,7 +9,7 @@ namespace BackupAgent.Reflection.Convertion
 
         void IPopulator.Populate(Control control, object value)
         {
-            Trace.Assert(!(control == null),"control must not be null");
+            Trace.Assert(control != null,"control must not be null");
 			
             if (value == null)
             {
@@ -22,7 +22,7 @@ namespace BackupAgent.Reflection.Convertion
 		
         object IPopulator.Retreave(Control control, System.Type type)
         {
-            Trace.Assert(!(control == null), "control must not be null");
+            Trace.Assert(control != null, "control must not be null");
 			
             object value = null;
 			

@@ -21,7 +21,7 @@ namespace BackupAgent.Reflection.Convertion
 			}
 
 			//try find for base
-			if ((result == null) && !(controlType == typeof(Control)))
+			if ((result == null) && controlType != typeof(Control))
 					result = PopulationManager.GetPopulator(controlType.BaseType, valueType);
 
 			//find somethig
@@ -50,7 +50,7 @@ namespace BackupAgent.Reflection.Convertion
 
 		public static void Populate(Control control, object value, IPopulator populator, System.Type type)
 		{
-			Trace.Assert(!(control == null), "control must not be null");
+			Trace.Assert(control != null, "control must not be null");
 
 			if (populator == null)
 			{
@@ -70,7 +70,7 @@ namespace BackupAgent.Reflection.Convertion
 
 		public static object Retreave(Control control, System.Type type, IPopulator populator)
 		{
-			Trace.Assert(!(control == null), "control must not be null");
+			Trace.Assert(control != null, "control must not be null");
 		
 			if (populator == null)
 			{
